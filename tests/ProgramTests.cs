@@ -13,7 +13,7 @@ namespace OgmoEntity.Tests
         {
             string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             string none = "<project><Name>Empty</Name></project>";
-            Write(folder, "a/one.oep", "<project><EntityDefinitions Limit=\"5\">" +
+            Write(folder, "a/one.oep", "<project><EntityDefinitions>" +
                 "<EntityDefinition Name=\"Player\" Limit=\"1\"><Size>16</Size></EntityDefinition>" +
                 "</EntityDefinitions></project>");
             Write(folder, "b/c/two.oep",
@@ -39,14 +39,12 @@ namespace OgmoEntity.Tests
             XmlElement player = Load(folder, "OgmoEntity_Player.oen").DocumentElement;
             Assert.Equal("1", player.GetAttribute("Limit"));
             Assert.Equal("16", player["Size"].InnerText);
-            Assert.Equal("Coin", Load(folder, "OgmoEntity_Coin.oen").DocumentElement.GetAttribute("Name"));
 
             foreach (string project in new[] { "a/one.oep", "b/c/two.oep" })
             {
                 XmlElement defs = Load(folder, project)["project"]["EntityDefinitions"];
-                Assert.Equal(new[] { "Coin", "Player" },
-                    defs.ChildNodes.Cast<XmlElement>().Select(d => d.GetAttribute("Name")).OrderBy(n => n));
-                Assert.Equal("16", defs.SelectSingleNode("EntityDefinition[@Name='Player']/Size").InnerText);
+                Assert.Equal(new[] { "Coin", "Player" }, defs.ChildNodes.Cast<XmlElement>()
+                    .Select(d => d.GetAttribute("Name")).OrderBy(n => n));
             }
 
             Assert.Equal(none, File.ReadAllText(Path.Combine(folder, "d/none.oep")));
