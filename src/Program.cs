@@ -66,14 +66,14 @@ namespace OgmoEntity
 
         private static void SaveEntities(XmlNode entityDefs)
         {
-            foreach (XmlNode def in entityDefs.ChildNodes)
+            foreach (XmlElement def in entityDefs.SelectNodes("*"))
             {
                 XmlDocument defDoc = new XmlDocument();
                 defDoc.AppendChild(defDoc.ImportNode(def, true));
                 // Each file goes to the current directory, not beside its project. A later
                 // definition with the same Name overwrites the earlier file, so the last project
                 // scanned wins.
-                defDoc.Save("OgmoEntity_" + def.Attributes["Name"].Value + ".oen");
+                defDoc.Save("OgmoEntity_" + def.GetAttribute("Name") + ".oen");
             }
 
         }
@@ -93,7 +93,7 @@ namespace OgmoEntity
                 defDoc.XmlResolver = null;
                 defDoc.Load(filename);
 
-                doc["project"]["EntityDefinitions"].AppendChild(doc.ImportNode(defDoc.FirstChild, true));
+                doc["project"]["EntityDefinitions"].AppendChild(doc.ImportNode(defDoc.DocumentElement, true));
             }
         }
         

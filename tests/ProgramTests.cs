@@ -13,11 +13,12 @@ namespace OgmoEntity.Tests
         {
             string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             string none = "<project><Name>Empty</Name></project>";
-            Write(folder, "a/one.oep", "<project><EntityDefinitions>" +
+            Write(folder, "a/one.oep", "<project><EntityDefinitions><!-- player -->" +
                 "<EntityDefinition Name=\"Player\" Limit=\"1\"><Size>16</Size></EntityDefinition>" +
                 "</EntityDefinitions></project>");
             Write(folder, "b/c/two.oep",
-                "<project><EntityDefinitions><EntityDefinition Name=\"Coin\" /></EntityDefinitions></project>");
+                "<project><EntityDefinitions><EntityDefinition Name=\"Coin\" /><EntityDefinition /></EntityDefinitions></project>");
+            Write(folder, "OgmoEntity_Bat.oen", "<?xml version=\"1.0\"?><EntityDefinition Name=\"Bat\" />");
             Write(folder, "d/none.oep", none);
 
             string oldDirectory = Directory.GetCurrentDirectory();
@@ -43,7 +44,7 @@ namespace OgmoEntity.Tests
             foreach (string project in new[] { "a/one.oep", "b/c/two.oep" })
             {
                 XmlElement defs = Load(folder, project)["project"]["EntityDefinitions"];
-                Assert.Equal(new[] { "Coin", "Player" }, defs.ChildNodes.Cast<XmlElement>()
+                Assert.Equal(new[] { "", "Bat", "Coin", "Player" }, defs.ChildNodes.Cast<XmlElement>()
                     .Select(d => d.GetAttribute("Name")).OrderBy(n => n));
             }
 
