@@ -54,8 +54,8 @@ namespace OgmoEntity
                         files.AddRange(Directory.GetFiles(path, pattern));
                     }
 
-                    foreach (string direct in Directory.GetDirectories(path))
-                        folders.Push(direct);
+                    foreach (string subfolder in Directory.GetDirectories(path))
+                        folders.Push(subfolder);
 
                     
                 }
